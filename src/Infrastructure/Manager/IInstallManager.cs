@@ -1,0 +1,10 @@
+namespace ObdaVio.Infrastructure.Manager;
+
+public interface IInstallManager
+{
+    /// <summary>
+    /// In both results, true means failure and the string is the error shown to the user.
+    /// </summary>
+    Task<(bool, string)> InstallAsync(string licenseId);
+    Task<(bool, string)> CleanUninstallAsync();
+}

@@ -1,0 +1,6 @@
+namespace ObdaVio.Infrastructure.Model;
+
+/// <summary>
+/// Licence id used to request the download script.
+/// </summary>
+internal record GetWindowsRmmDownloadScript(string LicenseId);
