@@ -1,6 +1,16 @@
 namespace ObdaVio.Infrastructure;
 public static class Constants
 {
+    /// <summary>
+    /// With the environment variable SELLAVIA_SERVICES_URL set (for example http://127.0.0.1:5187),
+    /// its value replaces the scheme and host of a fixed service address; unset, the address stays.
+    /// </summary>
+    private static string ServiceUrl(string url)
+    {
+        var root = Environment.GetEnvironmentVariable("SELLAVIA_SERVICES_URL");
+        return string.IsNullOrEmpty(root) ? url : root.TrimEnd('/') + new Uri(url).PathAndQuery;
+    }
+
     public static class Name
     {
         public static string InstallerMsiName => "SellaviaMonitoringAgentInstaller.msi";
@@ -44,13 +54,13 @@ public static class Constants
         /// </summary>
         public static string SellaviaLoginApiUrl { get; set; } = "https://gw.usw.sellavia.example/rmm-login/api/login";
         public static string SellaviaShortRunningApiUrl { get; set; } = "https://sr.rmm.pod1.usw.sellavia.example/api";
-        public static string GetCleanUninstallScriptUrl => "https://scripts.sellavia.example/clean-uninstall/raw/";
-        public static string GetCompatibilityCheckListScriptUrl => "https://scripts.sellavia.example/compatibility-check/raw";
+        public static string GetCleanUninstallScriptUrl => ServiceUrl("https://scripts.sellavia.example/clean-uninstall/raw/");
+        public static string GetCompatibilityCheckListScriptUrl => ServiceUrl("https://scripts.sellavia.example/compatibility-check/raw");
     }
 
     public static class Cloudflare
     {
-        public static string CloudflareWorkerUrl => "https://rmm.reg.cf.sellavia.example/rmm/region/urls";
+        public static string CloudflareWorkerUrl => ServiceUrl("https://rmm.reg.cf.sellavia.example/rmm/region/urls");
     }
 
     /// <summary>
