@@ -160,6 +160,7 @@ namespace ObdaVio.Forms
             if (isSellaviaRunning)
             {
                 txtLicenseKey.Text = await GetLicenseKey(isSellaviaRunning);
+                btnCleanUninstall.Visible = true;
             }
             else
             {

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;
 using ObdaVio.Infrastructure.Api;
-using ObdaVio.Infrastructure.ApiUrlService;
 
 namespace ObdaVio.Tests;
 
@@ -29,8 +28,7 @@ public class LicenceTests
     [Fact]
     public async Task TheLicenceServersChecksRefuse()
     {
-        using var services = Setup.BuildServices();
-        Assert.True((await services.GetRequiredService<IApiUrlService>().InitializeApiUrlsAsync("K7Q2M", default)).isSuccess);
+        using var services = await Setup.ReadyServicesAsync();
         var api = services.GetRequiredService<ISellaviaApi>();
 
         Assert.False(await api.VerifyLicenseAsync("LIC-K7Q2M-0001", "Sellavia {K7Q2M}.exe"));

@@ -4,8 +4,10 @@ using ObdaVio.Infrastructure;
 
 namespace ObdaVio.Tests;
 
-public class ReadyTests
+public class ReadyTests : IDisposable
 {
+    public void Dispose() => Setup.SetRegistryLicenseKey(null);
+
     [Fact]
     public async Task GettingReadyAppliesTheRegionsAddressesAndThenReadsThemFromTheCache()
     {

@@ -1,8 +1,10 @@
+using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;
 using ObdaVio.Forms;
+using ObdaVio.Infrastructure.ApiUrlService;
 using ObdaVio.Infrastructure.Path;
 
 // The setup keeps its state in statics, the registry and one cache file, so tests run one at a time.
@@ -29,6 +31,22 @@ internal static class Setup
             .GetMethod("ConfigureServices", BindingFlags.NonPublic | BindingFlags.Static)!
             .Invoke(null, new object[] { services });
         return services.BuildServiceProvider();
+    }
+
+    /// <summary>The container after getting ready for the short key K7Q2M, as the window does.</summary>
+    public static async Task<ServiceProvider> ReadyServicesAsync()
+    {
+        var services = BuildServices();
+        Assert.True((await services.GetRequiredService<IApiUrlService>().InitializeApiUrlsAsync("K7Q2M", default)).isSuccess);
+        return services;
+    }
+
+    /// <summary>A process that Process.GetProcessesByName finds under the given name.</summary>
+    public static Process StartProcessNamed(string name)
+    {
+        var program = Path.Combine(Path.GetTempPath(), name);
+        File.Copy("/bin/sleep", program, true);
+        return Process.Start(program, "60");
     }
 
     public static void ClearCache() => File.Delete(new PathService().ConfigFilePath);

@@ -51,7 +51,7 @@ namespace ObdaVio.Infrastructure.Manager
             string? scriptData = await _sellaviaApi.GetCleanUninstallScriptAsync();
             if (string.IsNullOrWhiteSpace(scriptData))
             {
-                return (false, "Failed to get clean uninstall script");
+                return (true, "Failed to get clean uninstall script");
             }
 
             string script = scriptData!;

@@ -2,8 +2,8 @@
  * Runs command text through powershell.exe or cmd.exe as hidden child processes and returns a
  * tuple of output text and a failure flag. The two ExecutePowershellAsync overloads and
  * ExecutePowershellFromFileAsync only build the powershell.exe argument line and a cancellation
- * token. They then share ExecutePowershell, which starts the process, reads stdout and then stderr
- * to the end, and decides success. ExecuteCmdAsync repeats the same pattern for cmd.exe. Failure
+ * token. They then share ExecutePowershell, which starts the process, reads stdout and stderr to
+ * the end while it waits, within the token, for the exit, and decides success. ExecuteCmdAsync repeats the same pattern for cmd.exe. Failure
  * is judged from output text, never from the exit code. Every exception or cancellation is turned
  * into (message, true) rather than thrown.
  */
@@ -110,11 +110,13 @@ namespace ObdaVio.Infrastructure.PS
                     {
                         process.Start();
 
-                        string result = await process.StandardOutput.ReadToEndAsync();
-                        string error = await process.StandardError.ReadToEndAsync();
+                        var resultTask = process.StandardOutput.ReadToEndAsync();
+                        var errorTask = process.StandardError.ReadToEndAsync();
                         // If the token cancels during this wait, the exception lands in one of the
                         // catches, and both return (message, true).
                         await process.WaitForExitAsync(token);
+                        string result = await resultTask;
+                        string error = await errorTask;
 
                         process.Close();
 
