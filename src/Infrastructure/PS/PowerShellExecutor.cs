@@ -3,8 +3,9 @@
  * tuple of output text and a failure flag. The two ExecutePowershellAsync overloads and
  * ExecutePowershellFromFileAsync only build the powershell.exe argument line and a cancellation
  * token. They then share ExecutePowershell, which starts the process, reads stdout and stderr to
- * the end while it waits, within the token, for the exit, and decides success. ExecuteCmdAsync repeats the same pattern for cmd.exe. Failure
- * is judged from output text, never from the exit code. Every exception or cancellation is turned
+ * the end while it waits, within the token, for the exit, and decides success. ExecuteCmdAsync
+ * does much the same for cmd.exe, but reads before it waits, without the token. Failure is judged
+ * from output text, never from the exit code. Every exception or cancellation is turned
  * into (message, true) rather than thrown.
  */
 using System.Diagnostics;
