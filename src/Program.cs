@@ -32,7 +32,7 @@ internal static class Program
     public static IServiceProvider ServiceProvider { get; private set; } = null!;
 
     [STAThread]
-    static async Task Main()
+    static void Main()
     {
         // Runs before the elevation check, so these settings are applied ahead of any form being
         // created.

@@ -13,5 +13,7 @@ public class StartTests
 
         Assert.Equal("Sellavia Setup", form.Text);
         Assert.NotNull(form.Icon);
+        // The window's thread is the one that the program's entry point starts.
+        Assert.True(typeof(InstallForm).Assembly.EntryPoint!.IsDefined(typeof(STAThreadAttribute), false));
     }
 }
