@@ -150,7 +150,14 @@ internal static class Program
                     UseShellExecute = true
                 };
 
-                Process.Start(startInfo);
+                try
+                {
+                    Process.Start(startInfo);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // The elevation prompt was declined, so there is no elevated copy to run.
+                }
                 // Exits straight after starting the elevated copy without waiting for it, so only
                 // that copy goes on to build services and show the form.
                 Environment.Exit(0);
