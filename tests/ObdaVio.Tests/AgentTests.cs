@@ -53,4 +53,20 @@ public class AgentTests
 
         Assert.True(isError == failed, output);
     }
+
+    [Theory(Timeout = 20000)]
+    [InlineData("echo done", 10, false)]
+    [InlineData("head -c 200000 /dev/zero >&2", 10, true)] // more than a pipe holds
+    [InlineData("sleep 5", 1, true)]
+    public async Task CmdRunFailsOnErrorTextOrTimeout(string command, int timeoutInSeconds, bool isError)
+    {
+        Setup.PutCmdOnPath();
+        using var services = Setup.BuildServices();
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(timeoutInSeconds));
+
+        var (output, failed) = await services.GetRequiredService<IPowerShellExecutor>().ExecuteCmdAsync(command, timeout.Token);
+
+        Assert.True(isError == failed, output);
+        Assert.True(failed || output.Trim() == "done", output);
+    }
 }

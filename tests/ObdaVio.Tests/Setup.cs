@@ -49,6 +49,19 @@ internal static class Setup
         return Process.Start(program, "60");
     }
 
+    /// <summary>A cmd.exe on PATH for Linux: runs the text after /c in sh.</summary>
+    public static void PutCmdOnPath()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "cmd");
+        var cmd = Path.Combine(folder, "cmd.exe");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(cmd, "#!/bin/sh\nshift\nexec sh -c \"$*\"\n");
+        Process.Start("chmod", $"+x {cmd}").WaitForExit();
+        var path = Environment.GetEnvironmentVariable("PATH")!;
+        if (!path.StartsWith(folder))
+            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
+    }
+
     public static void ClearCache() => File.Delete(new PathService().ConfigFilePath);
 
     public static void SetRegistryLicenseKey(string? licenseKey)

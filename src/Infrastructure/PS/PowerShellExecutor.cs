@@ -4,9 +4,8 @@
  * ExecutePowershellFromFileAsync only build the powershell.exe argument line and a cancellation
  * token. They then share ExecutePowershell, which starts the process, reads stdout and stderr to
  * the end while it waits, within the token, for the exit, and decides success. ExecuteCmdAsync
- * does much the same for cmd.exe, but reads before it waits, without the token. Failure is judged
- * from output text, never from the exit code. Every exception or cancellation is turned
- * into (message, true) rather than thrown.
+ * does the same for cmd.exe. Failure is judged from output text, never from the exit code. Every
+ * exception or cancellation is turned into (message, true) rather than thrown.
  */
 using System.Diagnostics;
 using System.Text;
@@ -185,9 +184,11 @@ namespace ObdaVio.Infrastructure.PS
                     {
                         process.Start();
 
-                        string result = await process.StandardOutput.ReadToEndAsync();
-                        string error = await process.StandardError.ReadToEndAsync();
-                        process.WaitForExit();
+                        var resultTask = process.StandardOutput.ReadToEndAsync();
+                        var errorTask = process.StandardError.ReadToEndAsync();
+                        await process.WaitForExitAsync(token);
+                        string result = await resultTask;
+                        string error = await errorTask;
 
                         process.Close();
 
