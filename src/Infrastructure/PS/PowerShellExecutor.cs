@@ -139,6 +139,8 @@ namespace ObdaVio.Infrastructure.PS
                 }
                 catch (TaskCanceledException ex)
                 {
+                    // The token ends the wait, not the run, so a process still running is stopped.
+                    try { process?.Kill(); } catch (Exception) { }
                     if (process != null) { process.Close(); }
 
                     return (ex.Message, true);
@@ -203,6 +205,8 @@ namespace ObdaVio.Infrastructure.PS
                 }
                 catch (TaskCanceledException ex)
                 {
+                    // The token ends the wait, not the run, so a process still running is stopped.
+                    try { process?.Kill(); } catch (Exception) { }
                     if (process != null) { process.Close(); }
 
                     return (ex.Message, true);
