@@ -48,6 +48,8 @@ internal static class Program
             // Application.Run blocks until the form closes; InstallForm is transient, while the
             // services it depends on are mostly singletons shared for the process lifetime.
             Application.Run(ServiceProvider.GetRequiredService<InstallForm>());
+            // The form flushes the TelemetryClient's channel as it closes; this is the logger's.
+            AppInsightTelemetryChannnel.Flush();
         }
         else
         {

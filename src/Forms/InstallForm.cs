@@ -19,6 +19,7 @@ namespace ObdaVio.Forms
         private readonly IWindowsAppCleanUpManager _windowsAppCleanUpManager;
         private readonly IApiUrlService _sellaviaUrlService;
         private bool _urlsInitialized;
+        private readonly ToolTip _errorToolTip = new ToolTip();
 
         public InstallForm(TelemetryClient telemetryClient, ISellaviaApi sellaviaApi, IInstallManager installManager, IProcessManager processManager, IWindowsAppCleanUpManager windowsAppCleanUpManager, IApiUrlService sellaviaUrlService)
         {
@@ -309,8 +310,7 @@ namespace ObdaVio.Forms
         {
             lblMessage.Text = "Error: " + message;
             lblMessage.Visible = true;
-            var toolTip = new ToolTip();
-            toolTip.SetToolTip(lblMessage, "Error: " + message);
+            _errorToolTip.SetToolTip(lblMessage, "Error: " + message);
         }
 
         private bool IsDevelopment()

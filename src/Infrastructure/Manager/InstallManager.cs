@@ -30,7 +30,7 @@ namespace ObdaVio.Infrastructure.Manager
             }
 
             string script = JsonSerializer.Deserialize<string>(scriptData)!;
-            var cts = new CancellationTokenSource(TimeSpan.FromMinutes(10));
+            using var cts = new CancellationTokenSource(TimeSpan.FromMinutes(10));
             var cancellationToken = cts.Token;
             (string output, bool isError) = await _powerShellExecutor.ExecutePowershellFromFileAsync("InstallSellavia.ps1", script, cancellationToken);
 
@@ -55,7 +55,7 @@ namespace ObdaVio.Infrastructure.Manager
             }
 
             string script = scriptData!;
-            var cts = new CancellationTokenSource(TimeSpan.FromMinutes(10));
+            using var cts = new CancellationTokenSource(TimeSpan.FromMinutes(10));
             var cancellationToken = cts.Token;
             (string output, bool isError) = await _powerShellExecutor.ExecutePowershellFromFileAsync("CleanUninstall.ps1", script, cancellationToken);
 

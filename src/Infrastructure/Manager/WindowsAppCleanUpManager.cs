@@ -120,7 +120,7 @@ namespace ObdaVio.Infrastructure.Manager
         {
             string cmd = $"Uninstall-Package -Name \"{appName}\" -Force -ErrorAction Ignore";
 
-            var cste = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+            using var cste = new CancellationTokenSource(TimeSpan.FromSeconds(60));
             (string output, bool isError) = await _powerShellExecutor.ExecutePowershellAsync(cmd, cste.Token, true);
             _telemetryClient.TrackTrace($"Uninstall Installer result: " + output, isError ? SeverityLevel.Error : SeverityLevel.Information);
             return !isError;
