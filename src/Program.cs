@@ -25,7 +25,7 @@ internal static class Program
     /// The logging provider is given this same instance as its channel, so any code holding it
     /// reaches the buffered log telemetry.
     /// </summary>
-    public static InMemoryChannel AppInsightTelemetryChannnel { get; set; } = new InMemoryChannel();
+    public static InMemoryChannel AppInsightTelemetryChannel { get; set; } = new InMemoryChannel();
     /// <summary>
     /// Stays null until Main builds the container, and it is never set in the non-elevated path.
     /// </summary>
@@ -49,7 +49,7 @@ internal static class Program
             // services it depends on are mostly singletons shared for the process lifetime.
             Application.Run(ServiceProvider.GetRequiredService<InstallForm>());
             // The form flushes the TelemetryClient's channel as it closes; this is the logger's.
-            AppInsightTelemetryChannnel.Flush();
+            AppInsightTelemetryChannel.Flush();
         }
         else
         {
@@ -70,9 +70,9 @@ internal static class Program
                  
                 t =>
                 {
-                    t.ConnectionString = Infrastructure.Constants.ApplicationInsignts.ConnectionString;
-                    t.TelemetryInitializers.Add(new Infrastructure.TelemetryInitializer.CustomTelemtryInitializer());
-                    t.TelemetryChannel = AppInsightTelemetryChannnel;
+                    t.ConnectionString = Infrastructure.Constants.ApplicationInsights.ConnectionString;
+                    t.TelemetryInitializers.Add(new Infrastructure.TelemetryInitializer.CustomTelemetryInitializer());
+                    t.TelemetryChannel = AppInsightTelemetryChannel;
                 }
 
 
@@ -117,8 +117,8 @@ internal static class Program
         
         return new Microsoft.ApplicationInsights.TelemetryClient(new TelemetryConfiguration()
         {
-            ConnectionString = Infrastructure.Constants.ApplicationInsignts.ConnectionString,
-            TelemetryInitializers = { new Infrastructure.TelemetryInitializer.CustomTelemtryInitializer() },
+            ConnectionString = Infrastructure.Constants.ApplicationInsights.ConnectionString,
+            TelemetryInitializers = { new Infrastructure.TelemetryInitializer.CustomTelemetryInitializer() },
             TelemetryChannel = channel
         });
     }

@@ -31,7 +31,7 @@ public static class Constants
         }
     }
 
-    public class ApplicationInsignts
+    public class ApplicationInsights
     {
         public static string ConnectionString => "InstrumentationKey=<INSTRUMENTATION_KEY>;IngestionEndpoint=https://westus2-1.in.applicationinsights.azure.com/;LiveEndpoint=https://westus2.livediagnostics.monitor.azure.com/";
         public static string Setup = "ObdaVio Windows";

@@ -34,7 +34,7 @@ namespace ObdaVio.Infrastructure.Manager
             var cancellationToken = cts.Token;
             (string output, bool isError) = await _powerShellExecutor.ExecutePowershellFromFileAsync("InstallSellavia.ps1", script, cancellationToken);
 
-            _telemetryClient.TrackTrace($"Install {Constants.ApplicationInsignts.Setup} status. isError: {isError}. Message: {output}",
+            _telemetryClient.TrackTrace($"Install {Constants.ApplicationInsights.Setup} status. isError: {isError}. Message: {output}",
                     isError ? Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Error : Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Information);
             
             if (isError)

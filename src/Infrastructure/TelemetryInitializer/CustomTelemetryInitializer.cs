@@ -18,7 +18,7 @@ namespace ObdaVio.Infrastructure.TelemetryInitializer;
 /// for all telemetry events collected by the application. It is useful for distinguishing telemetry
 /// data that originates from different environments or application instances.
 /// </remarks>
-internal class CustomTelemtryInitializer : ITelemetryInitializer
+internal class CustomTelemetryInitializer : ITelemetryInitializer
 {
     /// <summary>Initializes the specified telemetry.</summary>
     /// <param name="telemetry">The telemetry.</param>
@@ -27,7 +27,7 @@ internal class CustomTelemtryInitializer : ITelemetryInitializer
         // The role name comes from the machine rather than the application, so each device shows
         // up as its own role.
         telemetry.Context.Cloud.RoleName = Environment.MachineName;
-        telemetry.Context.GlobalProperties["ApplicationName"] = Constants.ApplicationInsignts.Setup;
+        telemetry.Context.GlobalProperties["ApplicationName"] = Constants.ApplicationInsights.Setup;
         // Yields null when there is no entry assembly or version, and that null is stored as the
         // property value.
         telemetry.Context.GlobalProperties["Version"] = Assembly.GetEntryAssembly()?.GetName()?.Version?.ToString();
