@@ -196,7 +196,7 @@ namespace ObdaVio.Infrastructure.Api
         {
             // The operation is named after the calling method through CallerMemberName, so each
             // public method shows up as its own dependency in telemetry.
-            using var result = _telemetryClient.StartOperation<DependencyTelemetry>(callerName);
+            using var operation = _telemetryClient.StartOperation<DependencyTelemetry>(callerName);
             try
             {
                 // A new client is made per call, and the client is disposed when the method
@@ -230,11 +230,11 @@ namespace ObdaVio.Infrastructure.Api
 
                     if (responseContent is not null)
                     {
-                        result.Telemetry.Success = true;
+                        operation.Telemetry.Success = true;
                         return responseContent.Trim();
                     }
 
-                    result.Telemetry.Success = false;
+                    operation.Telemetry.Success = false;
                     _telemetryClient.TrackTrace("Null api response received",
                         SeverityLevel.Warning);
                     return null;
@@ -246,12 +246,12 @@ namespace ObdaVio.Infrastructure.Api
             }
             catch (Exception ex)
             {
-                result.Telemetry.Success = false;
+                operation.Telemetry.Success = false;
                 _telemetryClient.TrackException(ex);
             }
             finally
             {
-                _telemetryClient.StopOperation(result);
+                _telemetryClient.StopOperation(operation);
             }
 
             return null;

@@ -14,7 +14,7 @@ namespace ObdaVio.Infrastructure.Helper
         private static string RegionIdKey => "RegionId";
         private static string InstallerSchedulerRunningKey => "IsInstallerSchedulerRunning";
         private static string ShellSchedulerRunningKey => "IsShellSchedulerRunning";
-        private static string IsUninstalled => "IsUninstalled";
+        private static string IsUninstalledKey => "IsUninstalled";
 
         public static string? GetDeviceId()
         {
@@ -48,7 +48,7 @@ namespace ObdaVio.Infrastructure.Helper
         
         public static void SetIsUninstalled()
         {
-            SetKey(IsUninstalled, "true");
+            SetKey(IsUninstalledKey, "true");
         }
 
         private static string? GetKey(string keyName)

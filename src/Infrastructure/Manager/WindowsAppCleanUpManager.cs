@@ -120,8 +120,8 @@ namespace ObdaVio.Infrastructure.Manager
         {
             string cmd = $"Uninstall-Package -Name \"{appName}\" -Force -ErrorAction Ignore";
 
-            using var cste = new CancellationTokenSource(TimeSpan.FromSeconds(60));
-            (string output, bool isError) = await _powerShellExecutor.ExecutePowershellAsync(cmd, cste.Token, true);
+            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(60));
+            (string output, bool isError) = await _powerShellExecutor.ExecutePowershellAsync(cmd, cts.Token, true);
             _telemetryClient.TrackTrace($"Uninstall Installer result: " + output, isError ? SeverityLevel.Error : SeverityLevel.Information);
             return !isError;
         }
