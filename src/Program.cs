@@ -113,13 +113,11 @@ internal static class Program
     {
         // The client gets its own InMemoryChannel, separate from the static one the logger uses,
         // so buffered items in one are not seen by the other.
-        var channel = new InMemoryChannel();
-        
         return new Microsoft.ApplicationInsights.TelemetryClient(new TelemetryConfiguration()
         {
             ConnectionString = Infrastructure.Constants.ApplicationInsights.ConnectionString,
             TelemetryInitializers = { new Infrastructure.TelemetryInitializer.CustomTelemetryInitializer() },
-            TelemetryChannel = channel
+            TelemetryChannel = new InMemoryChannel()
         });
     }
 
@@ -129,9 +127,7 @@ internal static class Program
         var principal = new WindowsPrincipal(identity);
         // Under UAC this is true only for an elevated token; an administrator running unelevated
         // gets false and triggers the restart.
-        var result = principal.IsInRole(WindowsBuiltInRole.Administrator);
-
-        return result;
+        return principal.IsInRole(WindowsBuiltInRole.Administrator);
     }
 
     private static void RestartApplicationAsAdministrator()

@@ -132,9 +132,9 @@ namespace ObdaVio.Forms
         private async Task InstallAsync(string userProvidedLicense)
         {
             var installResult = await _installManager.InstallAsync(userProvidedLicense);
-            if (installResult.Item1)
+            if (installResult.IsError)
             {
-                ShowErrorMessage("Sellavia installation failed " + installResult.Item2);
+                ShowErrorMessage("Sellavia installation failed " + installResult.ReturnMessage);
                 return;
             }
 
@@ -335,9 +335,9 @@ namespace ObdaVio.Forms
                 btnRepair.Enabled = false;
                 btnCleanUninstall.Enabled = false;
                 var cleanUninstallResult = await _installManager.CleanUninstallAsync();
-                if (cleanUninstallResult.Item1)
+                if (cleanUninstallResult.IsError)
                 {
-                    ShowErrorMessage(cleanUninstallResult.Item2);
+                    ShowErrorMessage(cleanUninstallResult.ReturnMessage);
                     progressBar.Visible = false;
                     btnRepair.Enabled = true;
                     btnCleanUninstall.Enabled = true;

@@ -114,11 +114,9 @@ namespace ObdaVio.Infrastructure.Api
         /// </summary>
         public async Task<string?> GetWindowsRmmInstallScriptAsync(string licenseId)
         {
-            var content = await CallAPI(Constants.API.WindowsRmmInstallScriptApiUrl,
+            return await CallAPI(Constants.API.WindowsRmmInstallScriptApiUrl,
                 new GetWindowsRmmDownloadScript(licenseId),
                 HttpMethod.Post, AppJsonContext.Default.GetWindowsRmmDownloadScript);
-
-            return content;
         }
 
         public async Task<GetMsiPackageUrlsResponse?> GetMsiPackageUrlsAsync()
@@ -135,8 +133,7 @@ namespace ObdaVio.Infrastructure.Api
                 // A new context is built so the case-insensitive options apply. The shared Default
                 // context keeps its own options.
                 var context = new AppJsonContext(jsonOptions);
-                var parsedResult = JsonSerializer.Deserialize(content, context.GetMsiPackageUrlsResponse);
-                return parsedResult;
+                return JsonSerializer.Deserialize(content, context.GetMsiPackageUrlsResponse);
             }
 
             return null;
@@ -144,16 +141,14 @@ namespace ObdaVio.Infrastructure.Api
 
         public async Task<string?> GetCleanUninstallScriptAsync()
         {
-            var content = await CallAPI(Constants.API.GetCleanUninstallScriptUrl,
+            return await CallAPI(Constants.API.GetCleanUninstallScriptUrl,
                 "", HttpMethod.Get,null);
-            return content;
         }
 
         public async Task<string?> GetCompatibilityCheckListScriptAsync()
         {
-            var content = await CallAPI(Constants.API.GetCompatibilityCheckListScriptUrl,
+            return await CallAPI(Constants.API.GetCompatibilityCheckListScriptUrl,
                 "", HttpMethod.Get,null);
-            return content;
         }
 
         /// <summary>
@@ -203,23 +198,20 @@ namespace ObdaVio.Infrastructure.Api
                 // returns.
                 using var client = new HttpClient();
 
-                var requestUri = apiUrl;
-
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(
                     new MediaTypeWithQualityHeaderValue("application/json"));
 
-                var request = new HttpRequestMessage(httpMethod, requestUri);
+                var request = new HttpRequestMessage(httpMethod, apiUrl);
 
                 // Both the body and its type info must be non-null for a body to be sent. GET
                 // callers pass null type info to send no body.
                 if (requestBody != null && requestTypeJsonTypeInfo != null)
                 {
-                    var content = new StringContent(
+                    request.Content = new StringContent(
                         JsonSerializer.Serialize(requestBody, requestTypeJsonTypeInfo),
                         Encoding.UTF8,
                         "application/json");
-                    request.Content = content;
                 }
 
                 HttpResponseMessage response = await client.SendAsync(request);

@@ -1,6 +1,7 @@
 using ObdaVio.Infrastructure.Api;
 using ObdaVio.Infrastructure.PS;
 using Microsoft.ApplicationInsights;
+using Microsoft.ApplicationInsights.DataContracts;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -26,20 +27,19 @@ namespace ObdaVio.Infrastructure.Manager
             string? scriptData = await _sellaviaApi.GetWindowsRmmInstallScriptAsync(licenseId);
             if (string.IsNullOrWhiteSpace(scriptData))
             {
-                return (true, $"Sellavia installation failed. Unable to get install script");
+                return (true, "Sellavia installation failed. Unable to get install script");
             }
 
             string script = JsonSerializer.Deserialize<string>(scriptData)!;
             using var cts = new CancellationTokenSource(TimeSpan.FromMinutes(10));
-            var cancellationToken = cts.Token;
-            (string output, bool isError) = await _powerShellExecutor.ExecutePowershellFromFileAsync("InstallSellavia.ps1", script, cancellationToken);
+            (string output, bool isError) = await _powerShellExecutor.ExecutePowershellFromFileAsync("InstallSellavia.ps1", script, cts.Token);
 
             _telemetryClient.TrackTrace($"Install {Constants.ApplicationInsights.Setup} status. isError: {isError}. Message: {output}",
-                    isError ? Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Error : Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Information);
+                    isError ? SeverityLevel.Error : SeverityLevel.Information);
             
             if (isError)
             {
-                return (true, $"Sellavia installation failed " + output);                
+                return (true, "Sellavia installation failed " + output);                
             }
 
             return (false, "");
@@ -54,17 +54,15 @@ namespace ObdaVio.Infrastructure.Manager
                 return (true, "Failed to get clean uninstall script");
             }
 
-            string script = scriptData!;
             using var cts = new CancellationTokenSource(TimeSpan.FromMinutes(10));
-            var cancellationToken = cts.Token;
-            (string output, bool isError) = await _powerShellExecutor.ExecutePowershellFromFileAsync("CleanUninstall.ps1", script, cancellationToken);
+            (string output, bool isError) = await _powerShellExecutor.ExecutePowershellFromFileAsync("CleanUninstall.ps1", scriptData!, cts.Token);
 
             _telemetryClient.TrackTrace($"Clean Uninstall status. isError: {isError}. Message: {output}",
-                    isError ? Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Error : Microsoft.ApplicationInsights.DataContracts.SeverityLevel.Information);
+                    isError ? SeverityLevel.Error : SeverityLevel.Information);
 
             if (isError)
             {
-                return (true, $"Sellavia installation failed " + output);
+                return (true, "Sellavia installation failed " + output);
             }
             return (false, "");
         }

@@ -86,7 +86,7 @@ namespace ObdaVio.Infrastructure.Manager
             (string output, bool isError) = await _powerShellExecutor.ExecutePowershellAsync(cmd, 60, true);
             if (isError)
             {
-                _telemetryClient.TrackTrace($"Failed to fetch installer service. " + output, SeverityLevel.Information);
+                _telemetryClient.TrackTrace("Failed to fetch installer service. " + output, SeverityLevel.Information);
                 return;
             }
 
@@ -122,7 +122,7 @@ namespace ObdaVio.Infrastructure.Manager
 
             using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(60));
             (string output, bool isError) = await _powerShellExecutor.ExecutePowershellAsync(cmd, cts.Token, true);
-            _telemetryClient.TrackTrace($"Uninstall Installer result: " + output, isError ? SeverityLevel.Error : SeverityLevel.Information);
+            _telemetryClient.TrackTrace("Uninstall Installer result: " + output, isError ? SeverityLevel.Error : SeverityLevel.Information);
             return !isError;
         }
 
@@ -147,7 +147,7 @@ namespace ObdaVio.Infrastructure.Manager
 
         private async ValueTask<bool> ValidateShellMsi()
         {
-            if (System.IO.File.Exists(_pathService.ShellDownloadedMSIPath) == true)
+            if (System.IO.File.Exists(_pathService.ShellDownloadedMSIPath))
             {
                 return true;
             }
