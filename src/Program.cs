@@ -67,18 +67,13 @@ internal static class Program
             // The first lambda configures the TelemetryConfiguration used by the logger; the empty
             // second lambda leaves the logger options at their defaults.
             builder.AddApplicationInsights(
-                 
                 t =>
                 {
                     t.ConnectionString = Infrastructure.Constants.ApplicationInsights.ConnectionString;
                     t.TelemetryInitializers.Add(new Infrastructure.TelemetryInitializer.CustomTelemetryInitializer());
                     t.TelemetryChannel = AppInsightTelemetryChannel;
-                }
-
-
-
-                ,
-            o =>
+                },
+                o =>
                 {
                 });
             // At this minimum level, LogDebug calls from loggers built by this container are
@@ -93,14 +88,14 @@ internal static class Program
         services.AddSingleton<IConfigFileService, ConfigFileService>();
         // Transient, so every resolution creates a new instance; the named HttpClient above is
         // obtained through IHttpClientFactory under the name "ApiUrlService".
-        services.AddTransient<Infrastructure.ApiUrlService.IApiUrlService, ObdaVio.Infrastructure.ApiUrlService.ApiUrlService>();
+        services.AddTransient<Infrastructure.ApiUrlService.IApiUrlService, Infrastructure.ApiUrlService.ApiUrlService>();
 
         services.AddSingleton<Infrastructure.PS.IPowerShellExecutor, Infrastructure.PS.PowerShellExecutor>();
-        services.AddSingleton<Infrastructure.Api.ISellaviaApi, ObdaVio.Infrastructure.Api.SellaviaApi>();
-        services.AddSingleton<Infrastructure.Manager.IInstallManager, ObdaVio.Infrastructure.Manager.InstallManager>();
-        services.AddSingleton<Infrastructure.Manager.IProcessManager, ObdaVio.Infrastructure.Manager.ProcessManager>();
-        services.AddSingleton<Infrastructure.Manager.IWindowsAppCleanUpManager, ObdaVio.Infrastructure.Manager.WindowsAppCleanUpManager>();
-        services.AddSingleton<Infrastructure.Path.IPathService, ObdaVio.Infrastructure.Path.PathService>();
+        services.AddSingleton<Infrastructure.Api.ISellaviaApi, Infrastructure.Api.SellaviaApi>();
+        services.AddSingleton<Infrastructure.Manager.IInstallManager, Infrastructure.Manager.InstallManager>();
+        services.AddSingleton<Infrastructure.Manager.IProcessManager, Infrastructure.Manager.ProcessManager>();
+        services.AddSingleton<Infrastructure.Manager.IWindowsAppCleanUpManager, Infrastructure.Manager.WindowsAppCleanUpManager>();
+        services.AddSingleton<Infrastructure.Path.IPathService, Infrastructure.Path.PathService>();
 
         // InitializeTelemetryClient runs once, right here during registration, and that single
         // instance is registered as a singleton.
@@ -167,4 +162,4 @@ internal static class Program
     {
         return false;
     }
-}                         
+}

@@ -1,6 +1,6 @@
 using ObdaVio.Infrastructure.Helper;
 using ObdaVio.Infrastructure.Model;
-    using ObdaVio.Infrastructure.Path;
+using ObdaVio.Infrastructure.Path;
 using Microsoft.Extensions.Logging;
 using System;
 using System.IO;
